@@ -114,6 +114,7 @@ namespace LeitorCC
             catch (AccessViolationException)
             {
                 MessageBox.Show("Erro de acesso.", "Erro", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                EIDPT.Exit(ExitMode.LeaveCard);
                 return "";
             }
             catch (EIDPTException Ex)
@@ -164,7 +165,7 @@ namespace LeitorCC
                         }
 
                     // E_IN_USE is deliberately silent: no message is shown and the method falls
-                    // through to Exit and returns the partial string.
+                    // through to Exit and returns "".
                     case ResultCode.E_IN_USE:
                         {
                             break;
@@ -191,10 +192,11 @@ namespace LeitorCC
                             break;
                         }
                 }
+                tudo = "";
             }
             // Reached after any EIDPTException, but not after an AccessViolationException, which
-            // returns first. An EIDPTException therefore yields whatever fields were appended
-            // before the failure, possibly "".
+            // exits and returns first. An EIDPTException therefore yields "", so a failed read is
+            // never taken for a complete one.
             EIDPT.Exit(ExitMode.LeaveCard);
             return tudo;
         }

@@ -82,13 +82,13 @@ namespace LeitorCC.Tests
         }
 
         [Fact]
-        public void PinErradoMostraAvisoEDevolveIdentidade()
+        public void PinErradoMostraAvisoEDevolveVazio()
         {
             Cartao("4321");
             var leitor = new LeitorCCidadao();
             leitor.StartLeitorCC(true);
 
-            Assert.Equal(new[] { "" }.Concat(esperadoId), Ler(leitor).Split(new[] { "<>" }, StringSplitOptions.None));
+            Assert.Equal("", Ler(leitor));
             Assert.Equal(new[] { "Pin não válido" }, legendas);
         }
 
