@@ -202,7 +202,7 @@ namespace LeitorCC
         }
 
         /// <summary>
-        /// Kept as given. Two entries each appear twice, and lookups behave the same either way.
+        /// Two entries each appear twice, and lookups behave the same either way.
         /// </summary>
         private List<string> knownCards = new List<string>(new string[]
         {
